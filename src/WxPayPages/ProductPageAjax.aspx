@@ -1,0 +1,1 @@
+<%@ Page Inherits="WxPayAPI.WxPayPages.ProductPageAjax" %>
