@@ -8,11 +8,11 @@ class Handler(BaseHTTPRequestHandler):
         order = dict(re.findall(r'<(\w+)><!\[CDATA\[(.*?)]]>', self.rfile.read(int(self.headers['Content-Length'])).decode()))
         reply = {'appid': order['appid'], 'mch_id': order['mch_id'], 'nonce_str': uuid.uuid4().hex,
                  'prepay_id': 'wx' + uuid.uuid4().hex, 'result_code': 'SUCCESS', 'return_code': 'SUCCESS'}
-        text = ''.join('%s=%s&' % (k, v) for k, v in sorted(reply.items()) if v)
+        text = ''.join(f'{k}={v}&' for k, v in sorted(reply.items()) if v)
         reply['sign'] = hashlib.md5((text + 'key=' + sys.argv[2]).encode()).hexdigest().upper()
         self.send_response(200)
         self.end_headers()
-        self.wfile.write(('<xml>%s</xml>' % ''.join('<%s><![CDATA[%s]]></%s>' % (k, v, k) for k, v in reply.items())).encode())
+        self.wfile.write(('<xml>%s</xml>' % ''.join(f'<{k}><![CDATA[{v}]]></{k}>' for k, v in reply.items())).encode())
 
 
 HTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()
