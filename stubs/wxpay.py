@@ -12,7 +12,7 @@ class Handler(BaseHTTPRequestHandler):
         reply['sign'] = hashlib.md5((text + 'key=' + sys.argv[2]).encode()).hexdigest().upper()
         self.send_response(200)
         self.end_headers()
-        self.wfile.write(('<xml>%s</xml>' % ''.join(f'<{k}><![CDATA[{v}]]></{k}>' for k, v in reply.items())).encode())
+        self.wfile.write(f"<xml>{''.join(f'<{k}><![CDATA[{v}]]></{k}>' for k, v in reply.items())}</xml>".encode())
 
 
 HTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()
